@@ -245,7 +245,7 @@ namespace Magical_Replacer_V3
                         oldLine = Strings.Replace(line2, word, rWords[enumNum], 1, 1, Microsoft.VisualBasic.CompareMethod.Binary);
                         // An unchanged line means no marker is left, which ends the loop. An empty
                         // marker never finds a match and leaves the line as it is.
-                        if (line2 == oldLine) isBreak = false;
+                        if (Operators.CompareString(line2, oldLine, false) == 0) isBreak = false;
                         else
                             enumNum += 1;
                         line2 = oldLine;

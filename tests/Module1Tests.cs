@@ -69,9 +69,9 @@ namespace Magical_Replacer_V3.Tests
         [Fact]
         public void StrWithTypedListGivesEntriesInTurnAndWraps()
         {
-            var input = Write("str.txt", "one # and #", "three #", "#");
+            var input = Write("str.txt", "one # and #", "", "three #", "#");
             Assert.Equal(1, Run("S", input, "#", "c", "a.b.c"));
-            Assert.Equal(new[] { "one a and b", "three c", "a" }, Output("str"));
+            Assert.Equal(new[] { "one a and b", "", "three c", "a" }, Output("str"));
         }
 
         [Fact]
