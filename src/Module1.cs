@@ -147,8 +147,14 @@ namespace Magical_Replacer_V3
                 while (!reader.EndOfStream)
                 {
                     var line = reader.ReadLine();
-                    // Drops the first two characters of each key before building the text. Any
-                    // line shorter than two characters throws here.
+                    // An empty line is copied as it is, as in the other modes.
+                    if (line.Length == 0)
+                    {
+                        localisedWriter.WriteLine(line);
+                        continue;
+                    }
+                    // Drops the first two characters of each key before building the text. A
+                    // line of one character throws here.
                     var withoutCode = line.Substring(2);
                     string lstring = "";
                     foreach (char ch in withoutCode)
@@ -234,15 +240,19 @@ namespace Magical_Replacer_V3
                     string line2 = line;
                     string oldLine = "";
                     bool isBreak = true;
+                    int start = 1;
                     while (isBreak)
                     {
                         // Wraps to the first entry once the list runs out. The counter carries
                         // over between lines, so entries keep cycling through the whole file. With
                         // "a.b" and three markers the output is a, b, a.
                         if (enumNum > rWords.Count() - 1) enumNum = 0;
-                        // Replaces only the first remaining occurrence on each pass, so several
-                        // markers on one line each take the next list entry in turn.
-                        oldLine = Strings.Replace(line2, word, rWords[enumNum], 1, 1, Microsoft.VisualBasic.CompareMethod.Binary);
+                        // Replaces only the first occurrence after the last entry put in on each
+                        // pass, so several markers on one line each take the next list entry in
+                        // turn, and an entry that holds the marker is not replaced again.
+                        int at = Strings.InStr(start, line2, word, CompareMethod.Binary);
+                        oldLine = at == 0 ? line2 : Strings.Left(line2, at - 1) + Strings.Replace(line2, word, rWords[enumNum], at, 1, Microsoft.VisualBasic.CompareMethod.Binary);
+                        start = at + Strings.Len(rWords[enumNum]);
                         // An unchanged line means no marker is left, which ends the loop. An empty
                         // marker never finds a match and leaves the line as it is.
                         if (Operators.CompareString(line2, oldLine, false) == 0) isBreak = false;

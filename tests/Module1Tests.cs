@@ -86,9 +86,9 @@ namespace Magical_Replacer_V3.Tests
         [Fact]
         public void LocTurnsKeysIntoRows()
         {
-            var input = Write("loc.txt", "xxmain_menu");
+            var input = Write("loc.txt", "xxmain_menu", "");
             Assert.Equal(1, Run("c", input));
-            Assert.Equal(new[] { "xxmain_menu;Main Menu;;;;;;;;;;;x" }, Output("loc"));
+            Assert.Equal(new[] { "xxmain_menu;Main Menu;;;;;;;;;;;x", "" }, Output("loc"));
         }
 
         [Fact]
