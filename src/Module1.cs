@@ -236,12 +236,11 @@ namespace Magical_Replacer_V3
                 int enumNum = 0;
                 while (!reader.EndOfStream)
                 {
-                    var line = reader.ReadLine();
-                    string line2 = line;
-                    string oldLine = "";
-                    bool isBreak = true;
+                    string currentLine = reader.ReadLine();
+                    string replacedLine = "";
+                    bool isReplacing = true;
                     int start = 1;
-                    while (isBreak)
+                    while (isReplacing)
                     {
                         // Wraps to the first entry once the list runs out. The counter carries
                         // over between lines, so entries keep cycling through the whole file. With
@@ -250,17 +249,17 @@ namespace Magical_Replacer_V3
                         // Replaces only the first occurrence after the last entry put in on each
                         // pass, so several markers on one line each take the next list entry in
                         // turn, and an entry that holds the marker is not replaced again.
-                        int at = Strings.InStr(start, line2, word, CompareMethod.Binary);
-                        oldLine = at == 0 ? line2 : Strings.Left(line2, at - 1) + Strings.Replace(line2, word, rWords[enumNum], at, 1, Microsoft.VisualBasic.CompareMethod.Binary);
+                        int at = Strings.InStr(start, currentLine, word, CompareMethod.Binary);
+                        replacedLine = at == 0 ? currentLine : Strings.Left(currentLine, at - 1) + Strings.Replace(currentLine, word, rWords[enumNum], at, 1, CompareMethod.Binary);
                         start = at + Strings.Len(rWords[enumNum]);
                         // An unchanged line means no marker is left, which ends the loop. An empty
                         // marker never finds a match and leaves the line as it is.
-                        if (Operators.CompareString(line2, oldLine, false) == 0) isBreak = false;
+                        if (Operators.CompareString(currentLine, replacedLine, false) == 0) isReplacing = false;
                         else
                             enumNum += 1;
-                        line2 = oldLine;
+                        currentLine = replacedLine;
                     }
-                    localisedWriter.WriteLine(oldLine);
+                    localisedWriter.WriteLine(replacedLine);
                 }
                 reader.Close();
                 localisedWriter.Close();
