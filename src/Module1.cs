@@ -70,7 +70,6 @@ namespace Magical_Replacer_V3
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    Exception exception1 = ex;
                     Interaction.MsgBox("The original file cannot be found, or it is not a .txt file. Make sure the file extension is at the end of the path.", MsgBoxStyle.Critical);
                     Console.Clear();
                     ProjectData.ClearProjectError();
@@ -117,18 +116,16 @@ namespace Magical_Replacer_V3
                         // Copies the text before the first occurrence only. Later occurrences on
                         // the same line are left unnumbered, which is why the prompt asks for one
                         // per line.
-                        for (int i = 0, loopTo = wordBeginning - 1; i <= loopTo; i++)
-                            toOutput += Conversions.ToString(line[i]);
-                        toOutput += Conversions.ToInteger(num);
+                        for (int i = 0; i < wordBeginning; i++)
+                            toOutput += line[i];
+                        toOutput += num;
                         // Each numbered line raises the counter by one. The checked addition
                         // throws rather than wrapping past Int32.MaxValue.
                         num = checked(num + 1);
                         // Resumes copying just after the marker, so the marker itself is replaced
                         // by the number.
-                        var count = checked(wordBeginning + Strings.Len(word));
-                        var loopTo1 = checked(Strings.Len(line) - 1);
-                        for (var i = count; i <= loopTo1; i++)
-                            toOutput += Conversions.ToString(line[i]);
+                        for (var i = wordBeginning + Strings.Len(word); i < Strings.Len(line); i++)
+                            toOutput += line[i];
                         localisedWriter.WriteLine(toOutput);
                     }
                     else
@@ -159,13 +156,13 @@ namespace Magical_Replacer_V3
                     string lstring = "";
                     foreach (char ch in withoutCode)
                     {
-                        if (Conversions.ToString(ch) == "_")
+                        if (ch == '_')
                         {
                             lstring += " ";
                         }
                         else
                         {
-                            lstring += Conversions.ToString(ch);
+                            lstring += ch;
                         }
                     }
                     // Title-casing follows the current culture, and words that are all capitals
@@ -209,7 +206,6 @@ namespace Magical_Replacer_V3
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                Exception exception1 = ex;
                                 Interaction.MsgBox("The original file cannot be found, or it is not a .txt file. Make sure the file extension is at the end of the path.", MsgBoxStyle.Critical);
                                 Console.Clear();
                                 ProjectData.ClearProjectError();
